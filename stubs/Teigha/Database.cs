@@ -121,7 +121,7 @@ namespace Teigha.DatabaseServices
                 {
                     record.Name = row.Get("name");
                     SymbolTable table = TableOf(record);
-                    obj = table.Has(record.Name) ? table[record.Name].GetObject(OpenMode.ForWrite) : table.Add(record).GetObject(OpenMode.ForWrite);
+                    obj = (table.Has(record.Name) ? table[record.Name] : table.Add(record)).GetObject(OpenMode.ForWrite);
                 }
                 objects.Add(obj);
             }
