@@ -1,5 +1,4 @@
 // The host's part of an export: a model with a small floor, handed to the plug-in.
-using System.Collections.Generic;
 using System.Drawing;
 using EBCore;
 using ExportDWG;

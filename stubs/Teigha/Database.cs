@@ -15,8 +15,7 @@ namespace Teigha.DatabaseServices
     public enum OpenMode
     {
         ForRead,
-        ForWrite,
-        ForNotify
+        ForWrite
     }
 
     public enum DwgVersion
