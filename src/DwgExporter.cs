@@ -231,17 +231,18 @@ namespace ExportDWG
                 // goes to the catch below.
                 var EasyBimKeyPath = rk.OpenSubKey(@"SOFTWARE\\EasyBIM");
                 string FD_Path = EasyBimKeyPath.GetValue("Path").ToString();
+                EasyBimKeyPath.Close();
+                rk.Close();
                 Teigha.Runtime.Services.odActivate("YOUR_ODA_ACTIVATION_USER_INFO", "YOUR_ODA_ACTIVATION_KEY");
 
 
 
                 using (Teigha.Runtime.Services svcs = new Teigha.Runtime.Services())
+                using (Database dbase = new Database(false, false))
                 {
-                    Database dbase = null;
-                    dbase = new Database(false, false);
-                    // The output starts from this template drawing and not from an empty database,
-                    // so the template's layers, linetypes and styles carry over.
-                    dbase.ReadDwgFile(@"C:\Users\drafter\Desktop\0.dwg", System.IO.FileShare.ReadWrite, false, null);
+                    // The output starts from the template drawing 0.dwg in the install path and not
+                    // from an empty database, so the template's layers, linetypes and styles carry over.
+                    dbase.ReadDwgFile(Path.Combine(FD_Path, "0.dwg"), System.IO.FileShare.ReadWrite, false, null);
 
                     DoExport(EbDb, dbase);
                     
@@ -281,7 +282,7 @@ namespace ExportDWG
                     EbDb.UIProgressBarOnOff();
                     ObjectId MsblockId = bTable[BlockTableRecord.ModelSpace];
                     
-                    LayerTable lTable = dbase.LayerTableId.GetObject(OpenMode.ForRead) as LayerTable;
+                    using (LayerTable lTable = dbase.LayerTableId.GetObject(OpenMode.ForRead) as LayerTable)
                     // Everything exported goes into model space, in a fixed order: beams,
                     // columns, walls, dimensions, then all other elements.
                     using (BlockTableRecord MsBlock = MsblockId.GetObject(OpenMode.ForWrite) as BlockTableRecord)
