@@ -38,7 +38,7 @@ namespace ExportDWG
         {
             foreach(GuiLineStyle lst in lsManager.LineStyleInfoList)
             {
-                LayerFormLineStyle(lst, Dbase);
+                LayerFromLineStyle(lst, Dbase);
             }
         }
         public void InitialDimStyles(Teigha.DatabaseServices.Database Dbase)
@@ -53,7 +53,7 @@ namespace ExportDWG
         /// Builds a layer named after the style's ExportName, using the first pen's RGB color, the
         /// mapped lineweight, the print flag and the linetype.
         /// </summary>
-        private ObjectId LayerFormLineStyle(GuiLineStyle lst, Teigha.DatabaseServices.Database Dbase)
+        private ObjectId LayerFromLineStyle(GuiLineStyle lst, Teigha.DatabaseServices.Database Dbase)
         {
             try
             {
@@ -199,7 +199,7 @@ namespace ExportDWG
                 {
                     //un recorded Line style definition found,
                     //use dynamic generated layer
-                    return LayerFormLineStyle(gls, Dbase);
+                    return LayerFromLineStyle(gls, Dbase);
                 }
             }
             catch(Exception e)
