@@ -263,7 +263,6 @@ namespace ExportDWG
         {
             GuiLineStyleManage lsManager = EbDb.LineStyleManage;
             GuiTextStyleManage tsManager = EbDb.TextStyleManage;
-            PlateHatchManage phManager = EbDb.PHatchManage;
             //Do initial setup for current dwg
             InitialTextStyle(tsManager, dbase);
             // The dimension style looks up text style "S_3", so it has to come after

@@ -9,7 +9,6 @@ namespace EBCore
     {
         public GuiLineStyleManage LineStyleManage = new GuiLineStyleManage();
         public GuiTextStyleManage TextStyleManage = new GuiTextStyleManage();
-        public PlateHatchManage PHatchManage = new PlateHatchManage();
         public View2D ActivView2D = new View2D();
         bool progressBarOn;
 

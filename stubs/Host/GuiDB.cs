@@ -23,10 +23,6 @@ namespace GuiDB
     {
     }
 
-    public class PlateHatchManage
-    {
-    }
-
     public enum ViewScaleType
     {
         VScale1d10,
