@@ -57,7 +57,7 @@ namespace ExportDWG
         {
             try
             {
-                Teigha.Colors.Color ttc =Teigha.Colors.Color.FromRgb((byte)lst.pen[0].Color.R, (byte)lst.pen[0].Color.G, (byte)lst.pen[0].Color.B);
+                Teigha.Colors.Color ttc =Teigha.Colors.Color.FromRgb(lst.pen[0].Color.R, lst.pen[0].Color.G, lst.pen[0].Color.B);
                 LineWeight llw = LineWeight.LineWeight000;
                 // LineWidth is scaled by 100 and rounded to pick one of the fixed DWG lineweights.
                 // For example, 0.25 gives 25 and LineWeight025, 0.53 gives 53 and LineWeight053. A
